@@ -1,0 +1,5 @@
+public enum BulletType {
+	Single,
+	Rotate360,
+	Multi
+}
