@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using Rooster;
 
 public class Bullet : MonoBehaviour {
@@ -13,10 +14,29 @@ public class Bullet : MonoBehaviour {
 
 	#region PoolItem implementation
 
-	public virtual void OnEnable () {}
-	public virtual void OnDisable () {}
+	public virtual void OnEnable () {
+		StartCoroutine("StartMove");
+	}
+
+	public virtual void OnDisable () {
+		StopAllCoroutines();
+	}
 
 	#endregion
+
+	/// <summary>
+	/// Player bullets fly up the screen; the move turns with the bullet's own rotation.
+	/// </summary>
+	protected virtual Vector3 Direction { get { return Vector3.up; } }
+
+	IEnumerator StartMove()
+	{
+		while (true)
+		{
+			yield return new WaitForFixedUpdate();
+			trans.Translate(Direction * speed * Time.deltaTime);
+		}
+	}
 
 	/// <summary>
 	/// Bullets leaving through a Bound despawn; enemy bullets also leave an egg explosion there.
