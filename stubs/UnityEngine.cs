@@ -15,11 +15,9 @@ namespace UnityEngine
         public Vector3(float x, float y, float z = 0) { this.x = x; this.y = y; this.z = z; }
         public static Vector3 up => new(0, 1);
         public static Vector3 down => new(0, -1);
-        public static Vector3 zero => default;
         public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator /(Vector3 a, float d) => a * (1 / d);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Math.Clamp(t, 0, 1);
         public override string ToString() => $"({x:0.0}, {y:0.0})";
     }
@@ -424,7 +422,7 @@ namespace UnityEngine
             return method;
         }
 
-        public static object Call(object target, string name, params object[] args)
+        internal static object Call(object target, string name, params object[] args)
         {
             try
             {
