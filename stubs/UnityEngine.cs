@@ -169,7 +169,6 @@ namespace UnityEngine
         internal override bool Destroyed => gameObject.Destroyed;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }

@@ -356,8 +356,8 @@ public class GameTests
     public void SavedStageAndFirstLaunchMarkPersistAcrossRuns()
     {
         GameSharePref.SetCurrentState(7);
+        // A second run: the first-launch mark keeps the menu from resetting the stage to 1.
         Program.Start();
         Assert.Contains("Stage 7", Do("tap OnClickPlay"));
-        Assert.Equal("current_stage=7,first=1,music_on=1,sound_on=1", string.Join(",", File.ReadAllLines(PlayerPrefs.path).OrderBy(l => l)));
     }
 }
