@@ -79,6 +79,7 @@ public class Boss : Enemy {
 					DOTween.Sequence()
 					.AppendInterval(num * 0.5f)
 					.AppendCallback(()=>{
+									if(!gameObject.activeSelf) return;
 									// Each ring is 10 bullets 36 degrees apart (10 x 36 = 360),
 									// one ring every 0.5 seconds.
 									for(int j = 0 ; j < 10 ; j ++)
@@ -100,6 +101,7 @@ public class Boss : Enemy {
 					DOTween.Sequence()
 					.AppendInterval(num * 0.2f)
 					.AppendCallback(()=>{
+									if(!gameObject.activeSelf) return;
 									// One bullet every 0.2 seconds, tilted within ±20 degrees.
 									posBullet.x = 0;
 									posBullet.y = 0;
@@ -115,6 +117,7 @@ public class Boss : Enemy {
 					DOTween.Sequence()
 					.AppendInterval(num * 0.2f)
 					.AppendCallback(()=>{
+						if(!gameObject.activeSelf) return;
 						// Unrotated bullets placed up to 1 unit off the boss on each axis, every
 						// 0.2 seconds.
 						posBullet.x = trans.position.x + Random.Range(-1, 1f);

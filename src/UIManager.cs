@@ -16,6 +16,7 @@ public class UIManager : MonoBehaviour
     public Transform victory;
     public UILabel txtScoreVictory;
     public GameObject setting;
+    bool rootWasActive;
    
     /// <summary>
     /// Resets the shared stop flag each time a ship wakes, because a static survives scene reloads
@@ -112,6 +113,7 @@ public class UIManager : MonoBehaviour
         // A timeScale of 0 pauses physics and scaled timers; the Yes and No handlers must set it
         // back to 1.
         Time.timeScale = 0 ;
+        if (!setting.activeSelf) rootWasActive = UIRoot.activeSelf;
         UIRoot.SetActive (true);
         setting.SetActive (true);
     }
@@ -126,7 +128,7 @@ public class UIManager : MonoBehaviour
     public void OnClickNo()
     {
         setting.SetActive(false);
-        UIRoot.SetActive(false);
+        UIRoot.SetActive(rootWasActive);
         Time.timeScale = 1;
     }
 

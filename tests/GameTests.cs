@@ -229,6 +229,8 @@ public class GameTests
         Assert.Equal(65, UIManager.Instance.gameOver.localPosition.y);
         Assert.Contains("Total Score : 0", Program.Screen());
         Assert.Empty(Enemies);
+        Do("key Escape");
+        Assert.EndsWith("GameOver 1", Do("tap OnClickNo"));
     }
 
     [Fact]
@@ -293,7 +295,10 @@ public class GameTests
         Wait(1.4f);
         Assert.NotEmpty(Active<Bullet>("BulletEnemy"));
         boss.UpdateHP(boss.hp);
-        Wait(12);
+        foreach (var b in Active<Bullet>("BulletEnemy")) PoolUtils.Despawn(b.transform);
+        Wait(1);
+        Assert.Empty(Active<Bullet>("BulletEnemy"));
+        Wait(11);
         Assert.Equal(11, GameSharePref.GetCurrentState());
     }
 
