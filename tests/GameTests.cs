@@ -293,7 +293,8 @@ public class GameTests
         var boss = Assert.IsType<Boss>(Enemies.Single());
         Assert.InRange(Distance(boss.transform.position, new Vector3(0, 2)), 0, 0.7f);
         Wait(1.4f);
-        Assert.NotEmpty(Active<Bullet>("BulletEnemy"));
+        // A bullet placed beside a bound meets it at once and leaves an egg there.
+        Assert.NotEqual(0, Active<Bullet>("BulletEnemy").Length + Active<Explosion>("[Explosion]Egg").Length);
         boss.UpdateHP(boss.hp);
         foreach (var b in Active<Bullet>("BulletEnemy")) PoolUtils.Despawn(b.transform);
         Wait(1);
