@@ -15,8 +15,7 @@ public class LevelLoader : MonoBehaviour {
         // The path is relative to a Resources folder and has no extension; if no asset is found,
         // txtFile is null and reading its text throws.
         TextAsset txtFile = Resources.Load(from_file_txt, typeof(TextAsset)) as TextAsset;
-        T __temp = JsonReader.Deserialize<T>(txtFile.text);
-        return __temp;
+        return JsonReader.Deserialize<T>(txtFile.text);
 	}
 
 	public static string ExportDataString<T> (T inputDataObj) {
@@ -28,7 +27,6 @@ public class LevelLoader : MonoBehaviour {
     /// </summary>
     public static T ParserDataFromJsonString<T>(String json)
     {
-        T __temp = JsonReader.Deserialize<T>(json);
-        return __temp;
+        return JsonReader.Deserialize<T>(json);
     }
 }
