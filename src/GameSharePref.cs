@@ -3,13 +3,13 @@ using UnityEngine;
 public class GameSharePref {
 
 
-    public static int GetCurrentState()
+    public static int GetCurrentStage()
     {
         // Returns 0 when no stage has been saved.
         return PlayerPrefs.GetInt("current_stage");
     }
 
-    public static void SetCurrentState(int stage)
+    public static void SetCurrentStage(int stage)
     {
         PlayerPrefs.SetInt("current_stage", stage);
     }

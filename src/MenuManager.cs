@@ -25,7 +25,7 @@ public class MenuManager : MonoBehaviour {
 		// keep the saved toggles.
 		if(!GameSharePref.IsFirst)
 		{
-			GameSharePref.SetCurrentState(1);
+			GameSharePref.SetCurrentStage(1);
 			SoundManager.Instance.MusicOn();
             SoundManager.Instance.SoundOn();
 			GameSharePref.SetFirst();

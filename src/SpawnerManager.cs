@@ -49,7 +49,7 @@ public class SpawnerManager : MonoBehaviour
 
     void Start()
     {
-        nextLevel = GameSharePref.GetCurrentState();
+        nextLevel = GameSharePref.GetCurrentStage();
         maps = FindObjectsOfType<SelectArea>();
         UIManager.Instance.ShowLevelPopup(nextLevel, () => { LoadLevel(nextLevel); });
     }
@@ -239,7 +239,7 @@ public class SpawnerManager : MonoBehaviour
         }
         else
         {
-            GameSharePref.SetCurrentState(nextLevel);
+            GameSharePref.SetCurrentStage(nextLevel);
             UIManager.Instance.ShowLevelPopup(nextLevel, () => { LoadLevel(nextLevel); });
         }
     }

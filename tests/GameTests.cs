@@ -33,7 +33,7 @@ public class GameTests
 
     static SpaceShip Play(int stage, bool fire = true)
     {
-        GameSharePref.SetCurrentState(stage);
+        GameSharePref.SetCurrentStage(stage);
         Do("tap OnClickPlay");
         SpaceShip.stop = !fire;
         return SpawnerManager.Instance.ship;
@@ -45,14 +45,14 @@ public class GameTests
     [Fact]
     public void FirstLaunchSwitchesOnAndLaterLaunchKeepsSwitches()
     {
-        Assert.Equal(1, GameSharePref.GetCurrentState());
+        Assert.Equal(1, GameSharePref.GetCurrentStage());
         Assert.True(GameSharePref.IsFirst);
         Assert.Equal("MenuScene | Music : On, Sound : On | Main 1", Program.Screen());
         Assert.Contains("rainforest", output.ToString());
         Do("tap OnClickSound");
-        GameSharePref.SetCurrentState(4);
+        GameSharePref.SetCurrentStage(4);
         Assert.Contains("Music : On, Sound : Off", Program.Start());
-        Assert.Equal(4, GameSharePref.GetCurrentState());
+        Assert.Equal(4, GameSharePref.GetCurrentStage());
     }
 
     [Theory]
@@ -280,9 +280,9 @@ public class GameTests
         Wait(5);
         Shoot(EnemyBullet, new Vector3(2, 4.5f));
         Wait(3.4f);
-        Assert.Equal(1, GameSharePref.GetCurrentState());
+        Assert.Equal(1, GameSharePref.GetCurrentStage());
         Assert.Contains("Stage 2", Do("wait 2.6"));
-        Assert.Equal(2, GameSharePref.GetCurrentState());
+        Assert.Equal(2, GameSharePref.GetCurrentStage());
     }
 
     [Fact]
@@ -300,7 +300,7 @@ public class GameTests
         Wait(1);
         Assert.Empty(Active<Bullet>("BulletEnemy"));
         Wait(11);
-        Assert.Equal(11, GameSharePref.GetCurrentState());
+        Assert.Equal(11, GameSharePref.GetCurrentStage());
     }
 
     [Fact]
@@ -312,7 +312,7 @@ public class GameTests
         Wait(12);
         Assert.Equal(65, UIManager.Instance.victory.localPosition.y);
         Assert.Contains("Total Score : " + GameManager.Instance.totalCoin, Program.Screen());
-        Assert.Equal(60, GameSharePref.GetCurrentState());
+        Assert.Equal(60, GameSharePref.GetCurrentStage());
         Wait(1);
         Assert.Empty(Active<Bullet>("Bullet"));
     }
@@ -361,7 +361,7 @@ public class GameTests
     [Fact]
     public void SavedStageAndFirstLaunchMarkPersistAcrossRuns()
     {
-        GameSharePref.SetCurrentState(7);
+        GameSharePref.SetCurrentStage(7);
         // A second run: the first-launch mark keeps the menu from resetting the stage to 1.
         Program.Start();
         Assert.Contains("Stage 7", Do("tap OnClickPlay"));
