@@ -34,7 +34,7 @@ public class SpawnerManager : MonoBehaviour
     [HideInInspector]
     public List<EnemyPosition> levelDataList = new List<EnemyPosition>();
     private List<Enemy> enemyActiveList = new List<Enemy>();
-    private List<Enemy> enemiesContains = new List<Enemy>();
+    private List<Enemy> enemiesAttacking = new List<Enemy>();
 
     public List<Enemy> enemyList;
     public List<Boss> bossList;
@@ -169,17 +169,17 @@ public class SpawnerManager : MonoBehaviour
 
         // The integer Random.Range excludes the upper bound, so this is 1 to 5, then capped at the
         // active count.
-        int countDown = UnityEngine.Random.Range(1, 6);
-        countDown = countDown > enemies.Count ? enemies.Count : countDown;
-        enemiesContains.Clear();
+        int attackCount = UnityEngine.Random.Range(1, 6);
+        attackCount = attackCount > enemies.Count ? enemies.Count : attackCount;
+        enemiesAttacking.Clear();
         // Only one watcher may run, or a finished run would start several new attacks.
         StopCoroutine("CheckEnemyFlyingAttack");
         // Sorting by fresh Guids shuffles the list.
-        enemiesContains = enemies.OrderBy(d => Guid.NewGuid()).Take(countDown).ToList();
+        enemiesAttacking = enemies.OrderBy(d => Guid.NewGuid()).Take(attackCount).ToList();
         HOPath path = pathFlies[UnityEngine.Random.Range(0, pathFlies.Count)];
-        for (int i = 0; i < enemiesContains.Count; i++)
+        for (int i = 0; i < enemiesAttacking.Count; i++)
         {
-            enemiesContains[i].Attack(path);
+            enemiesAttacking[i].Attack(path);
         }
 
         StartCoroutine("CheckEnemyFlyingAttack");
@@ -190,7 +190,7 @@ public class SpawnerManager : MonoBehaviour
         while (true)
         {
             yield return new WaitForSeconds(0.4f);
-            var count = enemiesContains.Where(d => d.gameObject.activeSelf && !d.IsEndAttack).ToList().Count;
+            var count = enemiesAttacking.Where(d => d.gameObject.activeSelf && !d.IsEndAttack).ToList().Count;
             if (count <= 0)
             {
                 EnemyStartingAttack();
@@ -228,7 +228,7 @@ public class SpawnerManager : MonoBehaviour
         nextLevel++;
         levelDataList.Clear();
         enemyActiveList.Clear();
-        enemiesContains.Clear();
+        enemiesAttacking.Clear();
         numberEnemy = 0;
         // Stops this level's wave, attack and check loops so none carry into the next level.
         StopAllCoroutines();
