@@ -75,9 +75,9 @@ public class Boss : Enemy {
 		switch (rd) {
 		case 0:
 				for (int i = 0; i < Random.Range(3, 5); i++) {
-					int num = i;
+					int index = i;
 					DOTween.Sequence()
-					.AppendInterval(num * 0.5f)
+					.AppendInterval(index * 0.5f)
 					.AppendCallback(()=>{
 									if(!gameObject.activeSelf) return;
 									// Each ring is 10 bullets 36 degrees apart (10 x 36 = 360),
@@ -96,10 +96,10 @@ public class Boss : Enemy {
 			case 1:
 			for(int i = 0 ; i < Random.Range(14, 25) ; i++)
 			{
-					int num = i;
+					int index = i;
 
 					DOTween.Sequence()
-					.AppendInterval(num * 0.2f)
+					.AppendInterval(index * 0.2f)
 					.AppendCallback(()=>{
 									if(!gameObject.activeSelf) return;
 									// One bullet every 0.2 seconds, tilted within ±20 degrees.
@@ -113,9 +113,9 @@ public class Boss : Enemy {
 			
 		case 2:
 				for (int i = 0; i < Random.Range(14, 25); i++) {
-					int num = i;
+					int index = i;
 					DOTween.Sequence()
-					.AppendInterval(num * 0.2f)
+					.AppendInterval(index * 0.2f)
 					.AppendCallback(()=>{
 						if(!gameObject.activeSelf) return;
 						// Unrotated bullets placed up to 1 unit off the boss on each axis, every
