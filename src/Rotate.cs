@@ -21,7 +21,7 @@ public class Rotate : MonoBehaviour {
         {
             // Steps about 60 times a second, so the spin speed is speed degrees per step, about
             // speed * 60 degrees a second, and it is not affected by frame rate.
-            yield return new WaitForSeconds(0.016666668f);
+            yield return new WaitForSeconds(1f / 60f);
             // Subtracting from z turns the object clockwise as seen in the 2D view.
             rotation.z -= speed ;
             trans.localRotation = Quaternion.Euler(rotation);
