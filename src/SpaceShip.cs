@@ -32,6 +32,8 @@ public class SpaceShip : MonoBehaviour {
         cmr = GameManager.Instance.cameraGame;
         cameraMain = cmr.GetComponent<Camera>();
         currentPos = trans.position;
+        // Resets the shared stop flag each time a ship wakes, because a static survives scene reloads
+        // and victory sets it.
         stop = false;
     }
 

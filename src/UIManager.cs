@@ -18,10 +18,6 @@ public class UIManager : MonoBehaviour
     public GameObject setting;
     bool rootWasActive;
    
-    /// <summary>
-    /// Resets the shared stop flag each time a ship wakes, because a static survives scene reloads
-    /// and victory sets it.
-    /// </summary>
     public static UIManager Instance
     {
         get
